@@ -132,6 +132,24 @@ namespace TelriRio
 		private static clsUIMessages objUIMethod;
 		private static clsUIMessages objUIMethodDesc;
 
+		/// <summary>
+		/// Allocates the shared tables and fills them with the default names and texts.
+		/// </summary>
+		static WebCam()
+		{
+			TYPENAME = "WebCam";
+			sDesc = "Shows the video of a camera, captures images and records video.";
+			DefImg = new Bitmap(16, 16);
+			EventNames = new string[eventCount];
+			EventDescs = new string[eventCount];
+			objMethods = new clsMethod[MethodCount];
+			PROPNames = new string[PropertyCount];
+			PROPDescs = new string[PropertyCount];
+			initMethodEventNames();
+			initPropertyNames();
+			InitUIRes();
+		}
+
 	/// <summary>
 	/// Copies every capture-setting property into capSettings, then lets the base class apply them.
 	/// Each value is re-read from its descriptor, so a change to any single setting re-applies the
