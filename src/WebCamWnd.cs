@@ -767,6 +767,8 @@ namespace TelriRio
 
 				// try to hook status event
 				fnWebCamHookStatusEvents(hHwnd, hfnOnStatusNotify); 
+				// let the form take its messages while a capture runs
+				fnWebCamAllowYield(hHwnd);
 
 				// connect to the video device
 				if (SendMessage( hHwnd, WM_CAP_DRIVER_CONNECT, iDevice, 0) != 0)

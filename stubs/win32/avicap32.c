@@ -107,7 +107,8 @@ static DWORD usPerFrame(CAP *c)
 	return c->parms.dwRequestMicroSecPerFrame ? c->parms.dwRequestMicroSecPerFrame : 66667;
 }
 
-/* RIFF 'AVI ': hdrl (avih, one 'vids' strl), LIST INFO with the info chunks, movi, idx1. */
+/* RIFF 'AVI ': hdrl (avih, one 'vids' strl), LIST INFO with the info chunks, movi, idx1. The frames
+   stay uncompressed; the compressor the format asks for is named as the stream's handler. */
 static BOOL write_avi(CAP *c, DWORD frames)
 {
 	FILE *f = fopen(c->file, "wb");
@@ -133,6 +134,7 @@ static BOOL write_avi(CAP *c, DWORD frames)
 	fwrite(strh, 4, 14, f);
 	chunk(f, "strf", 40);
 	BITMAPINFOHEADER fmt = c->fmt;
+	fmt.biCompression = BI_RGB;
 	fmt.biSizeImage = frameSize;
 	fwrite(&fmt, 40, 1, f);
 	if (c->nchunks) {

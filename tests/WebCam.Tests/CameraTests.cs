@@ -115,22 +115,16 @@ namespace WebCamTests
 		}
 
 		/// <summary>
-		/// Once the device dialog shows, picks the last device and presses OK, or presses Cancel.
+		/// Picks the last device and presses OK, or presses Cancel.
 		/// </summary>
 		private static void Answer(bool ok)
 		{
-			System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 };
-			timer.Tick += delegate
+			Answer(f => f is dlgWebCam, dlg =>
 			{
-				dlgWebCam dlg = Application.OpenForms.OfType<dlgWebCam>().FirstOrDefault();
-				if (dlg == null)
-					return;
-				timer.Dispose();
 				ListBox list = dlg.Controls.OfType<ListBox>().Single();
 				list.SelectedIndex = list.Items.Count - 1;
 				(ok ? dlg.AcceptButton : dlg.CancelButton).PerformClick();
-			};
-			timer.Start();
+			});
 		}
 
 		[Fact]
@@ -142,7 +136,7 @@ namespace WebCamTests
 			Assert.Contains("CapWindowStarted = True", Run("call CapWindowStarted"));
 			Run("call WebCamSetCompressionOptions MJPG", "call AddVideoTime", "do StartCaptureVideo");
 			byte[] data = File.ReadAllBytes(Path.Combine(dir, "v.avi"));
-			Assert.Equal(0x47504A4Du, Field(data, "strf", 24));
+			Assert.Equal(0x47504A4Du, Field(data, "strh", 12));
 			Assert.True(Find(data, "IDIT") > Find(data, "INFO"));
 			Run("call ClosePreviewWindow");
 			Assert.False(host.Cam.Connected);

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Text;
+using System.Windows.Forms;
 using WebCamHost;
 using Xunit;
 
@@ -49,6 +51,23 @@ namespace WebCamTests
 				Console.SetOut(old);
 			}
 			return output.ToString();
+		}
+
+		/// <summary>
+		/// Once a form that matches shows, answers it as a user would.
+		/// </summary>
+		protected static void Answer(Func<Form, bool> match, Action<Form> answer)
+		{
+			Timer timer = new Timer { Interval = 50 };
+			timer.Tick += delegate
+			{
+				Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(match);
+				if (form == null)
+					return;
+				timer.Dispose();
+				answer(form);
+			};
+			timer.Start();
 		}
 
 		/// <summary>

@@ -31,7 +31,9 @@ namespace WebCamTests
 		public void LayoutPropertiesChangeTheControl()
 		{
 			int height = host.Cam.Height;
-			Run("set Left 12", "set Top 34", "set Width 150", "set Height 0", "set Visible false", "set Enabled false",
+			using (Bitmap bmp = new Bitmap(8, 6))
+				bmp.Save(Path.Combine(dir, "a.bmp"));
+			Run("set Image a.bmp", "set BackgroundImage a.bmp", "set Left 12", "set Top 34", "set Width 150", "set Height 0", "set Visible false", "set Enabled false",
 				"set Cursor Hand", "set BackColor Red", "set ForeColor #00FF00", "set BorderStyle None",
 				"set SizeMode StretchImage", "set Dock Bottom", "set Name Cam2");
 			WebCam cam = host.Cam;
@@ -47,6 +49,8 @@ namespace WebCamTests
 			Assert.Equal(PictureBoxSizeMode.StretchImage, cam.SizeMode);
 			Assert.Equal(DockStyle.Bottom, cam.Dock);
 			Assert.Equal("Cam2", cam.InstanceName);
+			Assert.Equal(8, cam.Image.Width);
+			Assert.Equal(8, cam.BackgroundImage.Width);
 			cam.Dock = DockStyle.None;
 			cam.Left = 40;
 			Assert.Contains("Left = 40", Run("get Left"));
@@ -117,6 +121,14 @@ namespace WebCamTests
 			Run("set CameraDevice 0", "set Visible false");
 			Assert.Contains("Visible True, Enabled True, PreviewMode False, Changed True", Run("mode design"));
 			Assert.Contains("Visible False", Run("mode run"));
+			string file = Path.Combine(dir, "pick.bmp");
+			File.WriteAllText(file, "");
+			Answer(f => f.Text == "WebCam1", f =>
+			{
+				f.Controls.OfType<ComboBox>().Last(c => c.GetType() == typeof(ComboBox)).Text = file;
+				f.Controls.OfType<Button>().Single(b => b.Text == "Open").PerformClick();
+			});
+			Assert.Contains("OK: " + file, Run("edit ShowImage"));
 			host.Cam.OnClosing();
 			Assert.False(host.Cam.Connected);
 		}
