@@ -2,7 +2,6 @@
 // tables, form, serializer and printer. The printer writes the page to <JobName>.bmp in the current
 // folder. Not the host's own code.
 using System;
-using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
