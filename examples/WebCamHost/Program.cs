@@ -88,8 +88,7 @@ namespace WebCamHost
 					break;
 				case "set":
 					Cam.setProperty(PropIndex(w[1]), null, string.Join(" ", w.Skip(2)));
-					Console.WriteLine(w[1] + " = " + Show(Cam.getProperty(PropIndex(w[1]), null)));
-					break;
+					goto case "get";
 				case "get":
 					Console.WriteLine(w[1] + " = " + Show(Cam.getProperty(PropIndex(w[1]), null)));
 					break;
