@@ -21,7 +21,7 @@ typedef struct {
 	HWND hWnd;
 	int device; /* -1: no driver connected */
 	CAPTUREPARMS parms;
-	BITMAPINFOHEADER fmt;
+	BITMAPINFOHEADER fmt; /* with biSizeImage always that of one frame */
 	BOOL preview, overlay, scale, capturing;
 	UINT previewRate;
 	char file[1024];
@@ -115,7 +115,7 @@ static BOOL write_avi(CAP *c, DWORD frames)
 	if (!f)
 		return FALSE;
 	DWORD us = usPerFrame(c), w = c->fmt.biWidth, h = height(&c->fmt);
-	DWORD frameSize = stride(&c->fmt) * h, info = 4, hdrl = 4 + 64 + 12 + 64 + 48;
+	DWORD frameSize = c->fmt.biSizeImage, info = 4, hdrl = 4 + 64 + 12 + 64 + 48;
 	DWORD movi = 4 + frames * (8 + frameSize);
 	for (int i = 0; i < c->nchunks; i++)
 		info += 8 + ((c->chunks[i].cbData + 1) & ~1);
@@ -135,7 +135,6 @@ static BOOL write_avi(CAP *c, DWORD frames)
 	chunk(f, "strf", 40);
 	BITMAPINFOHEADER fmt = c->fmt;
 	fmt.biCompression = BI_RGB;
-	fmt.biSizeImage = frameSize;
 	fwrite(&fmt, 40, 1, f);
 	if (c->nchunks) {
 		chunk(f, "LIST", info);
@@ -192,7 +191,7 @@ static BOOL to_clipboard(CAP *c)
 	if (fd < 0)
 		return FALSE;
 	FILE *f = fdopen(fd, "wb");
-	DWORD size = stride(&c->fmt) * height(&c->fmt);
+	DWORD size = c->fmt.biSizeImage;
 	BYTE *p = make_frame(c, c->frame++);
 	fwrite("BM", 2, 1, f);
 	put32(f, 54 + size);
@@ -200,7 +199,6 @@ static BOOL to_clipboard(CAP *c)
 	put32(f, 54);
 	BITMAPINFOHEADER fmt = c->fmt;
 	fmt.biCompression = BI_RGB;
-	fmt.biSizeImage = size;
 	fwrite(&fmt, 40, 1, f);
 	fwrite(p, 1, size, f);
 	free(p);
