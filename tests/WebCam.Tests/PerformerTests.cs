@@ -1,6 +1,8 @@
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using EPControl;
 using TelriRio;
@@ -123,14 +125,42 @@ namespace WebCamTests
 			Assert.Contains("Visible False", Run("mode run"));
 			string file = Path.Combine(dir, "pick.bmp");
 			File.WriteAllText(file, "");
-			Answer(f => f.Text == "WebCam1", f =>
-			{
-				f.Controls.OfType<ComboBox>().Last(c => c.GetType() == typeof(ComboBox)).Text = file;
-				f.Controls.OfType<Button>().Single(b => b.Text == "Open").PerformClick();
-			});
+			Answer(f => f.Text == "WebCam1", f => OpenOnceSettled(f, file));
 			Assert.Contains("OK: " + file, Run("edit ShowImage"));
 			host.Cam.OnClosing();
 			Assert.False(host.Cam.Connected);
+		}
+
+		/// <summary>
+		/// Opens the file in Mono's file dialog as a user would: the file's folder first, since the
+		/// folder the dialog starts in may not exist, then the file. Mono's thumbnail thread waits for
+		/// the UI thread while it holds a lock that both clicks take, so each click waits for the
+		/// folder to be listed and is made holding that lock; while the thread has it, a later tick
+		/// tries again.
+		/// </summary>
+		private static void OpenOnceSettled(Form dialog, string file, bool inFolder = false)
+		{
+			const BindingFlags member = BindingFlags.Instance | BindingFlags.NonPublic;
+			ListView view = dialog.Controls.OfType<ListView>().Single();
+			object thumbnails = view.GetType().GetField("thumbCreator", member).GetValue(view);
+			object gate = thumbnails?.GetType().GetField("lockobject", member).GetValue(thumbnails);
+			if (gate == null || !Monitor.TryEnter(gate))
+			{
+				Answer(f => f == dialog, f => OpenOnceSettled(f, file, inFolder));
+				return;
+			}
+			try
+			{
+				dialog.Controls.OfType<ComboBox>().Last(c => c.GetType() == typeof(ComboBox)).Text =
+					inFolder ? file : Path.GetDirectoryName(file);
+				dialog.Controls.OfType<Button>().Single(b => b.Text == "Open").PerformClick();
+			}
+			finally
+			{
+				Monitor.Exit(gate);
+			}
+			if (!inFolder)
+				Answer(f => f == dialog, f => OpenOnceSettled(f, file, true));
 		}
 	}
 }
