@@ -23,7 +23,6 @@ typedef struct {
 	CAPTUREPARMS parms;
 	BITMAPINFOHEADER fmt; /* with biSizeImage always that of one frame */
 	BOOL preview, overlay, scale, capturing;
-	UINT previewRate;
 	char file[1024];
 	CAPINFOCHUNK chunks[MAXCHUNKS];
 	int nchunks;
@@ -355,7 +354,6 @@ static LRESULT CALLBACK capWndProc(HWND hWnd, UINT msg, WPARAM wParam, LPARAM lP
 		c->scale = w != 0;
 		return connected;
 	case WM_CAP_SET_PREVIEWRATE:
-		c->previewRate = w;
 		return connected;
 	case WM_CAP_SET_CALLBACK_STATUSA:
 		c->status = (CAPSTATUSCALLBACK)lParam;
