@@ -589,7 +589,10 @@ namespace TelriRio
 							{
 								try
 								{
+									Image previous = Image;
 									Image = Image.FromFile(clsPropFile.GetFilePath(filename));
+									if (previous != null)
+										previous.Dispose();
 								}
 								catch {}
 							}
@@ -1326,7 +1329,7 @@ namespace TelriRio
 							{
 								try
 								{
-									BackgroundImage = Image.FromFile(strImage);
+									BackgroundImage = Image.FromFile(clsPropFile.GetFilePath(strImage));
 								}
 								catch(Exception ex)
 								{

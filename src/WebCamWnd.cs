@@ -671,11 +671,14 @@ namespace TelriRio
 		public bool StartCapture()
 		{
 			// Status moves None or Ended -> Starting here; only the status callback moves it on to
-			// Started.
+			// Started. A sequence that fails before any callback puts the status back.
 			if (hHwnd != IntPtr.Zero && (cpsStatus == enumCaptureStatus.None || cpsStatus == enumCaptureStatus.Ended) )
 			{
+				enumCaptureStatus previous = cpsStatus;
 				cpsStatus = enumCaptureStatus.Starting;
 				bool ret = ( SendMessage(hHwnd, WM_CAP_SEQUENCE, 0, 0) != 0 );
+				if (!ret && cpsStatus == enumCaptureStatus.Starting)
+					cpsStatus = previous;
 				return ret;
 			}
 			return false;
@@ -843,8 +846,9 @@ namespace TelriRio
 		public void SaveBmp( string sFile )
 		{
 			// The frame travels through the clipboard, so whatever the clipboard held before is
-			// replaced.
-			SendMessage(hHwnd, WM_CAP_EDIT_COPY, 0, 0);
+			// replaced. When the copy fails, nothing is shown and no file is written.
+			if (SendMessage(hHwnd, WM_CAP_EDIT_COPY, 0, 0) == 0)
+				return;
 			System.Windows.Forms.IDataObject ido = Clipboard.GetDataObject();
 			// When the clipboard has no bitmap, nothing is shown and no file is written.
 			if (ido.GetDataPresent (typeof (System.Drawing.Bitmap))) 

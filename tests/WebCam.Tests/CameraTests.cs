@@ -130,7 +130,9 @@ namespace WebCamTests
 		[Fact]
 		public void ComponentCallsReachTheDevice()
 		{
-			Run("set CameraDevice 0", "set VideoFile v.avi", "set LimitEnabled true", "set TimeLimit 1");
+			Run("set CameraDevice 0");
+			Assert.Contains("StartCapture -> False", Run("call StartCapture"));
+			Run("set VideoFile v.avi", "set LimitEnabled true", "set TimeLimit 1");
 			Assert.Contains("SetVideoFileSize -> True", Run("call SetVideoFileSize 100000"));
 			Assert.Contains("GetVideoSize -> (none) (320, 240)", Run("call GetVideoSize"));
 			Assert.Contains("CapWindowStarted = True", Run("call CapWindowStarted"));
