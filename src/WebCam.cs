@@ -234,42 +234,42 @@ namespace TelriRio
 			EventNames[6] = "CaptureEnd";
 			EventDescs[6] = "Occurs when the video capture ends";
 			//
-			objMethods[0] = new clsMethod("Move", "Move it to a new position.", IDM_Move, 1);
-			objMethods[0].setParamDesc(0, "Point", "The new location.");
-			objMethods[0].setParameterType(0, new clsPropPointDesc(0, false, new Point(0,0)));
+			objMethods[IDM_Move] = new clsMethod("Move", "Move it to a new position.", IDM_Move, 1);
+			objMethods[IDM_Move].setParamDesc(0, "Point", "The new location.");
+			objMethods[IDM_Move].setParameterType(0, new clsPropPointDesc(0, false, new Point(0,0)));
 			//
-			objMethods[1] = new clsMethod("Size", "Change size.", IDM_Size, 1);
-			objMethods[1].setParamDesc(0, "Size", "The new size.");
-			objMethods[1].setParameterType(0, new clsPropSizeDesc(0, false, new Size(100,100)));
+			objMethods[IDM_Size] = new clsMethod("Size", "Change size.", IDM_Size, 1);
+			objMethods[IDM_Size].setParamDesc(0, "Size", "The new size.");
+			objMethods[IDM_Size].setParameterType(0, new clsPropSizeDesc(0, false, new Size(100,100)));
 			//
-			objMethods[2] = new clsMethod("ShowImage", "Display image when this performer is not connected to a camera.", IDM_Image, 1);
-			objMethods[2].setParamDesc(0, "Image", "The image file.");
-			objMethods[2].setParameterType(0, new clsPropFileDesc(0, false, ""));
+			objMethods[IDM_Image] = new clsMethod("ShowImage", "Display image when this performer is not connected to a camera.", IDM_Image, 1);
+			objMethods[IDM_Image].setParamDesc(0, "Image", "The image file.");
+			objMethods[IDM_Image].setParameterType(0, new clsPropFileDesc(0, false, ""));
 			//
-			objMethods[3] = new clsMethodSetProp("Set property", "Change the property of this object", IDM_SetProp, 2);
-			objMethods[3].setParamDesc(0, "Property", "The property to change");
+			objMethods[IDM_SetProp] = new clsMethodSetProp("Set property", "Change the property of this object", IDM_SetProp, 2);
+			objMethods[IDM_SetProp].setParamDesc(0, "Property", "The property to change");
 			clsPropPerformerPropDesc prop = new clsPropPerformerPropDesc();
 			prop.bRestrictToOwner = true;
 			prop.nAttributes = 2;
 			prop.bAllowInPlaceEdit = false;
-			objMethods[3].setParameterType(0, prop); 
-			objMethods[3].setParamDesc(1, "Value", "The value to set the property to");
-			objMethods[3].setParameterType(1, new clsPropertyDesc());
+			objMethods[IDM_SetProp].setParameterType(0, prop); 
+			objMethods[IDM_SetProp].setParamDesc(1, "Value", "The value to set the property to");
+			objMethods[IDM_SetProp].setParameterType(1, new clsPropertyDesc());
 			// 
-			objMethods[4] = new clsMethod("Print", "Print the picture.", IDM_Print, 5);
-			objMethods[4].setParamDesc(0, "ScaleMode", "Specify the scaling of the printing.");
-			objMethods[4].setParameterType(0, new clsPropPrintOptionDesc(0, false, enumPrintOption.ScaleCanvasToPage));
-			objMethods[4].setParamDesc(1, "XScale", "If the ScaleMode is Scale, specify the width scaling of the printing.");
-			objMethods[4].setParameterType(1, new clsPropertyDesc(1, false, 1.0));
-			objMethods[4].setParamDesc(2, "YScale", "If the ScaleMode is Scale, specify the height scaling of the printing.");
-			objMethods[4].setParameterType(2, new clsPropertyDesc(2, false, 1.0));
-			objMethods[4].setParamDesc(3, "JobName", "Print job name. It will appear on the print job list");
-			objMethods[4].setParameterType(3, new clsPropertyDesc(3, false, "PrintWindow"));
-			objMethods[4].setParamDesc(4, "DefaultPrinter", "True: printing using default printer; False: let user select printer.");
-			objMethods[4].setParameterType(4, new clsPropBoolDesc(4, false, true));
+			objMethods[IDM_Print] = new clsMethod("Print", "Print the picture.", IDM_Print, 5);
+			objMethods[IDM_Print].setParamDesc(0, "ScaleMode", "Specify the scaling of the printing.");
+			objMethods[IDM_Print].setParameterType(0, new clsPropPrintOptionDesc(0, false, enumPrintOption.ScaleCanvasToPage));
+			objMethods[IDM_Print].setParamDesc(1, "XScale", "If the ScaleMode is Scale, specify the width scaling of the printing.");
+			objMethods[IDM_Print].setParameterType(1, new clsPropertyDesc(1, false, 1.0));
+			objMethods[IDM_Print].setParamDesc(2, "YScale", "If the ScaleMode is Scale, specify the height scaling of the printing.");
+			objMethods[IDM_Print].setParameterType(2, new clsPropertyDesc(2, false, 1.0));
+			objMethods[IDM_Print].setParamDesc(3, "JobName", "Print job name. It will appear on the print job list");
+			objMethods[IDM_Print].setParameterType(3, new clsPropertyDesc(3, false, "PrintWindow"));
+			objMethods[IDM_Print].setParamDesc(4, "DefaultPrinter", "True: printing using default printer; False: let user select printer.");
+			objMethods[IDM_Print].setParameterType(4, new clsPropBoolDesc(4, false, true));
 			//								 
-			objMethods[5] = new clsMethod("AssignActions", "Assign actions to an event.", IDM_AssignActs, 2);
-			objMethods[5].setParamDesc(0, "Event", "The event to assign the actions to.");
+			objMethods[IDM_AssignActs] = new clsMethod("AssignActions", "Assign actions to an event.", IDM_AssignActs, 2);
+			objMethods[IDM_AssignActs].setParamDesc(0, "Event", "The event to assign the actions to.");
 			clsEventID	eID = new clsEventID();
 			clsPerformer	perf = new clsPerformer();
 			perf.ControlID = 0;
@@ -278,45 +278,45 @@ namespace TelriRio
 			eID.EventOwner = perf;
 			clsPropEventDesc defEvent = new clsPropEventDesc(0, false, eID);
 			defEvent.bWritableEvent = false;
-			objMethods[5].setParameterType(0, defEvent);
-			objMethods[5].setParamDesc(1, "Actions", "The action(s) to be assigned to the event.");
-			objMethods[5].setParameterType(1, new clsPropActionsDesc(1, false, null));
+			objMethods[IDM_AssignActs].setParameterType(0, defEvent);
+			objMethods[IDM_AssignActs].setParamDesc(1, "Actions", "The action(s) to be assigned to the event.");
+			objMethods[IDM_AssignActs].setParameterType(1, new clsPropActionsDesc(1, false, null));
 			//
-			objMethods[6] = new clsMethod("CaptureImage", "Capture camera image and save it to a bitmap file. The ImageFile property determines " +
+			objMethods[IDM_CaptureBMP] = new clsMethod("CaptureImage", "Capture camera image and save it to a bitmap file. The ImageFile property determines " +
 				"the file name to be used.", IDM_CaptureBMP, 0);
 			//
-			objMethods[7] = new clsMethod("StartCaptureVideo", "Start capturing video to an AVI file. The VideoFile property determines " +
+			objMethods[IDM_StartAVI] = new clsMethod("StartCaptureVideo", "Start capturing video to an AVI file. The VideoFile property determines " +
 				"the file name to be used.", IDM_StartAVI, 0);
 			//
-			objMethods[8] = new clsMethod("StopCaptureVideo", "Stop video-capturing. The captured video is saved in a file indicated by VideoFile property.", IDM_StopAVI, 0);
+			objMethods[IDM_StopAVI] = new clsMethod("StopCaptureVideo", "Stop video-capturing. The captured video is saved in a file indicated by VideoFile property.", IDM_StopAVI, 0);
 			//
-			objMethods[9] = new clsMethod("SelectVideoDevice", "Select video capturing device.", IDM_SelectDC, 0);
+			objMethods[IDM_SelectDC] = new clsMethod("SelectVideoDevice", "Select video capturing device.", IDM_SelectDC, 0);
 			//
-			objMethods[10] = new clsMethod("VideoSource", "Adjust video source properties.", IDM_AVISource, 0);
+			objMethods[IDM_AVISource] = new clsMethod("VideoSource", "Adjust video source properties.", IDM_AVISource, 0);
 			//
-			objMethods[11] = new clsMethod("VideoFormat", "Adjust video format.", IDM_AVIFormat, 0);
+			objMethods[IDM_AVIFormat] = new clsMethod("VideoFormat", "Adjust video format.", IDM_AVIFormat, 0);
 			//
-			objMethods[12] = new clsMethod("Connect", "Connect to a selected video capture device.", IDM_Connect, 0);
+			objMethods[IDM_Connect] = new clsMethod("Connect", "Connect to a selected video capture device.", IDM_Connect, 0);
 			//
-			objMethods[13] = new clsMethod("Disconnect", "Disconnect to selected video capture device.", IDM_Disconnect, 0);
+			objMethods[IDM_Disconnect] = new clsMethod("Disconnect", "Disconnect to selected video capture device.", IDM_Disconnect, 0);
 			//
-			objMethods[14] = new clsMethod("BringToFront", "Bring this control to the front of all other controls.", IDM_BringUp, 0);
+			objMethods[IDM_BringUp] = new clsMethod("BringToFront", "Bring this control to the front of all other controls.", IDM_BringUp, 0);
 			//
-			objMethods[15] = new clsMethod("SetSize", "Set video size.", IDM_SetSize, 2);
-			objMethods[15].DefineParameter(0, "Width", "New video width", new clsPropertyDesc(0, false, 320));
-			objMethods[15].DefineParameter(1, "Height", "New video height", new clsPropertyDesc(1, false, 240));
+			objMethods[IDM_SetSize] = new clsMethod("SetSize", "Set video size.", IDM_SetSize, 2);
+			objMethods[IDM_SetSize].DefineParameter(0, "Width", "New video width", new clsPropertyDesc(0, false, 320));
+			objMethods[IDM_SetSize].DefineParameter(1, "Height", "New video height", new clsPropertyDesc(1, false, 240));
 			//
-			objMethods[16] = new clsMethod("VideoCompression", "Displays a dialog box in which the user can select a compressor to use during the capture process. The list of available compressors can vary with the video format selected in the capture driver's Video Format dialog box.", IDM_Compression, 0);
+			objMethods[IDM_Compression] = new clsMethod("VideoCompression", "Displays a dialog box in which the user can select a compressor to use during the capture process. The list of available compressors can vary with the video format selected in the capture driver's Video Format dialog box.", IDM_Compression, 0);
 			//
-			objMethods[17] = new clsMethod("VideoDisplay", "Displays a dialog box in which the user can set or adjust the video output. This dialog box might contain controls that affect the hue, contrast, and brightness of the displayed image, as well as key color alignment.", IDM_VideoDisplay, 0);
+			objMethods[IDM_VideoDisplay] = new clsMethod("VideoDisplay", "Displays a dialog box in which the user can set or adjust the video output. This dialog box might contain controls that affect the hue, contrast, and brightness of the displayed image, as well as key color alignment.", IDM_VideoDisplay, 0);
 			//
-			objMethods[18] = new clsMethod("VideoFormat", "Displays a dialog box in which the user can select the video format. The Video Format dialog box might be used to select image dimensions, bit depth, and hardware compression options.", IDM_VideoFormat, 0);
+			objMethods[IDM_VideoFormat] = new clsMethod("VideoFormat", "Displays a dialog box in which the user can select the video format. The Video Format dialog box might be used to select image dimensions, bit depth, and hardware compression options.", IDM_VideoFormat, 0);
 
-			objMethods[19] = new clsMethod("VideoSource", "Displays a dialog box in which the user can control the video source. The Video Source dialog box might contain controls that select input sources; alter the hue, contrast, brightness of the image; and modify the video quality before digitizing the images into the frame buffer.", IDM_VideoSource, 0);
+			objMethods[IDM_VideoSource] = new clsMethod("VideoSource", "Displays a dialog box in which the user can control the video source. The Video Source dialog box might contain controls that select input sources; alter the hue, contrast, brightness of the image; and modify the video quality before digitizing the images into the frame buffer.", IDM_VideoSource, 0);
 
-			objMethods[20] = new clsMethod("SaveFileAs", "Typically, a capture file is preallocated for the largest capture segment anticipated and only a portion of it might be used to capture data. This method copies only the portion of the file containing the capture data. ", IDM_SaveAs, 1);
-			objMethods[20].setParamDesc(0, "Filename", "The video filename.");
-			objMethods[20].setParameterType(0, new clsPropFileDesc(0, false, ""));
+			objMethods[IDM_SaveAs] = new clsMethod("SaveFileAs", "Typically, a capture file is preallocated for the largest capture segment anticipated and only a portion of it might be used to capture data. This method copies only the portion of the file containing the capture data. ", IDM_SaveAs, 1);
+			objMethods[IDM_SaveAs].setParamDesc(0, "Filename", "The video filename.");
+			objMethods[IDM_SaveAs].setParameterType(0, new clsPropFileDesc(0, false, ""));
 		}
 
 		 /// <summary>
