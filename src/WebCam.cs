@@ -876,129 +876,129 @@ namespace TelriRio
 
 		private static void initPropertyNames()
 		{
-			PROPNames[0] = "Name";
-			PROPDescs[0] = "WebCam name";
-			PROPNames[7] = "Cursor";
-			PROPDescs[7] = "The cursor that appears when the mouse passes over the object";
-			PROPNames[1] = "Left";
-            PROPDescs[1] = "Left side position";
-			PROPNames[2] = "Top";
-            PROPDescs[2] = "Top side position";
-			PROPNames[3] = "Width";
-            PROPDescs[3] = "Width";
-			PROPNames[4] = "Height";
-            PROPDescs[4] = "Height";
-			PROPNames[8] = "BackColor";
-            PROPDescs[8] = "Background color";
-			PROPNames[9] = "ForeColor";
-            PROPDescs[9] = "Fore color";
-			PROPNames[10] = "BorderStyle";
-            PROPDescs[10] = "Border style";
-			PROPNames[11] = "SizeMode";
-            PROPDescs[11] = "Determines image placement and sizing.";
-			PROPNames[12] = "Image";
-            PROPDescs[12] = "Image to be displayed when it is not connected to a camera.";
-			PROPNames[13] = "BackgroundImage";
-            PROPDescs[13] = "Background image";
-			PROPNames[5] = "Visible";
-            PROPDescs[5] = "Determines whether it is visible or hidden";
-			PROPNames[6] = "Enabled";
-            PROPDescs[6] = "Indicates whether it is enabled.";
-			PROPNames[14] = "Menu";
-            PROPDescs[14] = "The context menu associated with it.";
-			PROPNames[15] = "ImageFile";
-			PROPDescs[15] = "The file name and path for saving captured image.";
-			PROPNames[16] = "VideoFile";
-			PROPDescs[16] = "The file name and path for saving captured video.";
-			PROPNames[17] = "Connect";
-			PROPDescs[17] = "Gets/sets a value indicating this performer is connected to a camera or not.";
-			PROPNames[18] = "CameraDevice";
-			PROPDescs[18] = "This property indicates the camera to be used.";
-			PROPNames[19] = "Scale";
-			PROPDescs[19] = "If this property is True, the camera video is stretched to the size of this performer; " +
+			PROPNames[ID_Name] = "Name";
+			PROPDescs[ID_Name] = "WebCam name";
+			PROPNames[ID_Cursor] = "Cursor";
+			PROPDescs[ID_Cursor] = "The cursor that appears when the mouse passes over the object";
+			PROPNames[ID_Left] = "Left";
+            PROPDescs[ID_Left] = "Left side position";
+			PROPNames[ID_Top] = "Top";
+            PROPDescs[ID_Top] = "Top side position";
+			PROPNames[ID_Width] = "Width";
+            PROPDescs[ID_Width] = "Width";
+			PROPNames[ID_Height] = "Height";
+            PROPDescs[ID_Height] = "Height";
+			PROPNames[ID_BKcolor] = "BackColor";
+            PROPDescs[ID_BKcolor] = "Background color";
+			PROPNames[ID_Forecolor] = "ForeColor";
+            PROPDescs[ID_Forecolor] = "Fore color";
+			PROPNames[ID_Border] = "BorderStyle";
+            PROPDescs[ID_Border] = "Border style";
+			PROPNames[ID_SizeMode] = "SizeMode";
+            PROPDescs[ID_SizeMode] = "Determines image placement and sizing.";
+			PROPNames[ID_Image] = "Image";
+            PROPDescs[ID_Image] = "Image to be displayed when it is not connected to a camera.";
+			PROPNames[ID_BKImage] = "BackgroundImage";
+            PROPDescs[ID_BKImage] = "Background image";
+			PROPNames[ID_Visible] = "Visible";
+            PROPDescs[ID_Visible] = "Determines whether it is visible or hidden";
+			PROPNames[ID_Enabled] = "Enabled";
+            PROPDescs[ID_Enabled] = "Indicates whether it is enabled.";
+			PROPNames[ID_Menu] = "Menu";
+            PROPDescs[ID_Menu] = "The context menu associated with it.";
+			PROPNames[ID_ImageFile] = "ImageFile";
+			PROPDescs[ID_ImageFile] = "The file name and path for saving captured image.";
+			PROPNames[ID_VideoFile] = "VideoFile";
+			PROPDescs[ID_VideoFile] = "The file name and path for saving captured video.";
+			PROPNames[ID_Connect] = "Connect";
+			PROPDescs[ID_Connect] = "Gets/sets a value indicating this performer is connected to a camera or not.";
+			PROPNames[ID_Device] = "CameraDevice";
+			PROPDescs[ID_Device] = "This property indicates the camera to be used.";
+			PROPNames[ID_Scale] = "Scale";
+			PROPDescs[ID_Scale] = "If this property is True, the camera video is stretched to the size of this performer; " +
 				"if this property is False, the video size is not changed.";
-			PROPNames[20] = "PreviewRate";
-			PROPDescs[20] = "Rate, in milliseconds, at which new frames are captured and displayed. " +
+			PROPNames[ID_PreviewRate] = "PreviewRate";
+			PROPDescs[ID_PreviewRate] = "Rate, in milliseconds, at which new frames are captured and displayed. " +
 				"The preview mode uses substantial CPU resources. " +
 				"Applications can disable preview or lower the preview rate when another application has the focus.";
-            PROPNames[21] = "PreviewMode";
-			PROPDescs[21] = "Indicates the preview mode is enabled or not. The preview mode uses substantial CPU resources. " +
+            PROPNames[ID_PreviewMode] = "PreviewMode";
+			PROPDescs[ID_PreviewMode] = "Indicates the preview mode is enabled or not. The preview mode uses substantial CPU resources. " +
 				"Applications can disable preview or lower the preview rate when another application has the focus. ";
-			PROPNames[22] = "VideoWidth";
-			PROPDescs[22] = "This is the original video width.";
-			PROPNames[23] = "VideoHeight";
-			PROPDescs[23] = "This is the original video height.";
-			PROPNames[24] = "Z-Order";
-			PROPDescs[24] = "Z-position of this control. The control with larger z-order number is on the front" +
+			PROPNames[ID_VideoWidth] = "VideoWidth";
+			PROPDescs[ID_VideoWidth] = "This is the original video width.";
+			PROPNames[ID_VideoHeight] = "VideoHeight";
+			PROPDescs[ID_VideoHeight] = "This is the original video height.";
+			PROPNames[ID_ZOrder] = "Z-Order";
+			PROPDescs[ID_ZOrder] = "Z-position of this control. The control with larger z-order number is on the front" +
 				" of other controls with smaller z-order numbers.";
-			PROPNames[25] = "RequestMicroSecPerFrame";
-			PROPDescs[25] = "Requested frame rate, in microseconds. The default value is 66667, which corresponds to" +
+			PROPNames[ID_RequestMicroSecPerFrame] = "RequestMicroSecPerFrame";
+			PROPDescs[ID_RequestMicroSecPerFrame] = "Requested frame rate, in microseconds. The default value is 66667, which corresponds to" +
 				" 15 frames per second.";
-			PROPNames[26] = "MakeUserHitOKToCapture";
-			PROPDescs[26] = "User-initiated capture flag. If this member is TRUE, AVICap displays a dialog box prompting" +
+			PROPNames[ID_MakeUserHitOKToCapture] = "MakeUserHitOKToCapture";
+			PROPDescs[ID_MakeUserHitOKToCapture] = "User-initiated capture flag. If this member is TRUE, AVICap displays a dialog box prompting" +
 				" the user to initiate capture. The default value is FALSE.";
-			PROPNames[27] = "PercentDropForError";
-			PROPDescs[27] = "Maximum allowable percentage of dropped frames during capture. Values range from 0 to 100." +
+			PROPNames[ID_PercentDropForError] = "PercentDropForError";
+			PROPDescs[ID_PercentDropForError] = "Maximum allowable percentage of dropped frames during capture. Values range from 0 to 100." +
 				" The default value is 10.";
-			PROPNames[28] = "Yield";
-			PROPDescs[28] = "Yield flag. If this member is TRUE, the capture window spawns a separate background thread" +
+			PROPNames[ID_Yield] = "Yield";
+			PROPDescs[ID_Yield] = "Yield flag. If this member is TRUE, the capture window spawns a separate background thread" +
 				" to perform step and streaming capture. The default value is FALSE.";
-			PROPNames[29] = "IndexSize";
-			PROPDescs[29] = "Maximum number of index entries in an AVI file. Values range from 1800 to 324,000. If set to 0," +
+			PROPNames[ID_IndexSize] = "IndexSize";
+			PROPDescs[ID_IndexSize] = "Maximum number of index entries in an AVI file. Values range from 1800 to 324,000. If set to 0," +
 				" a default value of 34,952 (32K frames plus a proportional number of audio buffers) is used." +
 				" Each video frame or buffer of waveform-audio data uses one index entry. The value of this entry establishes" +
 				" a limit for the number of frames or audio buffers that can be captured.";
-			PROPNames[30] = "ChunkGranularity";
-			PROPDescs[30] = "Logical block size, in bytes, of an AVI file. The value 0 indicates the current sector size is used" +
+			PROPNames[ID_ChunkGranularity] = "ChunkGranularity";
+			PROPDescs[ID_ChunkGranularity] = "Logical block size, in bytes, of an AVI file. The value 0 indicates the current sector size is used" +
 				" as the granularity.";
-			PROPNames[31] = "CaptureAudio";
-			PROPDescs[31] = "Capture audio flag. If this member is TRUE, audio is captured during streaming capture. This is the default" +
+			PROPNames[ID_CaptureAudio] = "CaptureAudio";
+			PROPDescs[ID_CaptureAudio] = "Capture audio flag. If this member is TRUE, audio is captured during streaming capture. This is the default" +
 				" value if audio hardware is installed.";
-			PROPNames[32] = "NumAudioRequested";
-			PROPDescs[32] = "Maximum number of audio buffers to allocate. The maximum number of buffers is 10.";
-			PROPNames[33] = "AbortLeftMouse";
-			PROPDescs[33] = "Abort flag for left mouse button. If this member is TRUE, streaming capture stops if the left mouse button" +
+			PROPNames[ID_NumAudioRequested] = "NumAudioRequested";
+			PROPDescs[ID_NumAudioRequested] = "Maximum number of audio buffers to allocate. The maximum number of buffers is 10.";
+			PROPNames[ID_AbortLeftMouse] = "AbortLeftMouse";
+			PROPDescs[ID_AbortLeftMouse] = "Abort flag for left mouse button. If this member is TRUE, streaming capture stops if the left mouse button" +
 				" is pressed. The default value is TRUE.";
-			PROPNames[34] = "AbortRightMouse";
-			PROPDescs[34] = "Abort flag for right mouse button. If this member is TRUE, streaming capture stops if the right mouse button" +
+			PROPNames[ID_AbortRightMouse] = "AbortRightMouse";
+			PROPDescs[ID_AbortRightMouse] = "Abort flag for right mouse button. If this member is TRUE, streaming capture stops if the right mouse button" +
 				" is pressed. The default value is TRUE.";
-			PROPNames[35] = "LimitEnabled";
-			PROPDescs[35] = "Time limit enabled flag. If this member is TRUE, streaming capture stops after the number of seconds in" +
+			PROPNames[ID_LimitEnabled] = "LimitEnabled";
+			PROPDescs[ID_LimitEnabled] = "Time limit enabled flag. If this member is TRUE, streaming capture stops after the number of seconds in" +
 				" TimeLimit property has elapsed. The default value is FALSE.";
-			PROPNames[36] = "TimeLimit";
-			PROPDescs[36] = "Time limit for capture, in seconds. This parameter is used only if LimitEnabled property is TRUE.";
-			PROPNames[37] = "MCIControl";
-			PROPDescs[37] = "MCI device capture flag. If this member is TRUE, AVICap controls an MCI-compatible video source during streaming" +
+			PROPNames[ID_TimeLimit] = "TimeLimit";
+			PROPDescs[ID_TimeLimit] = "Time limit for capture, in seconds. This parameter is used only if LimitEnabled property is TRUE.";
+			PROPNames[ID_MCIControl] = "MCIControl";
+			PROPDescs[ID_MCIControl] = "MCI device capture flag. If this member is TRUE, AVICap controls an MCI-compatible video source during streaming" +
 				" capture. MCI-compatible video sources include VCRs and laserdiscs.";
-			PROPNames[38] = "StepMCIDevice";
-			PROPDescs[38] = "MCI device step capture flag. If this member is TRUE, step capture using an MCI device as a video source" +
+			PROPNames[ID_StepMCIDevice] = "StepMCIDevice";
+			PROPDescs[ID_StepMCIDevice] = "MCI device step capture flag. If this member is TRUE, step capture using an MCI device as a video source" +
 				" is enabled. If it is FALSE, real-time capture using an MCI device is enabled." +
 				" (If MCIControl is FALSE, this member is ignored.)";
-			PROPNames[39] = "MCIStartTime";
-			PROPDescs[39] = "Starting position, in milliseconds, of the MCI device for the capture sequence." +
+			PROPNames[ID_MCIStartTime] = "MCIStartTime";
+			PROPDescs[ID_MCIStartTime] = "Starting position, in milliseconds, of the MCI device for the capture sequence." +
 				" (If MCIControl is FALSE, this member is ignored.)";
-			PROPNames[40] = "MCIStopTime";
-			PROPDescs[40] = "Stopping position, in milliseconds, of the MCI device for the capture sequence. When this" +
+			PROPNames[ID_MCIStopTime] = "MCIStopTime";
+			PROPDescs[ID_MCIStopTime] = "Stopping position, in milliseconds, of the MCI device for the capture sequence. When this" +
 				" position in the content is reached, capture ends and the MCI device stops. (If MCIControl is FALSE," +
 				" this member is ignored.)";
-			PROPNames[41] = "StepCaptureAt2x";
-			PROPDescs[41] = "Double-resolution step capture flag. If this member is TRUE, the capture hardware captures at twice the specified" +
+			PROPNames[ID_StepCaptureAt2x] = "StepCaptureAt2x";
+			PROPDescs[ID_StepCaptureAt2x] = "Double-resolution step capture flag. If this member is TRUE, the capture hardware captures at twice the specified" +
 				" resolution. (The resolution for the height and width is doubled.) Enable this option if the hardware does not support" +
 				" hardware-based decimation and you are capturing in the RGB format.";
-			PROPNames[42] = "StepCaptureAverageFrames";
-			PROPDescs[42] = "Number of times a frame is sampled when creating a frame based on the average sample. A typical value for the" +
+			PROPNames[ID_StepCaptureAverageFrames] = "StepCaptureAverageFrames";
+			PROPDescs[ID_StepCaptureAverageFrames] = "Number of times a frame is sampled when creating a frame based on the average sample. A typical value for the" +
 				" number of averages is 5.";
-			PROPNames[43] = "AudioBufferSize";
-			PROPDescs[43] = "Audio buffer size. If the default value of zero is used, the size of each buffer will be the maximum" +
+			PROPNames[ID_AudioBufferSize] = "AudioBufferSize";
+			PROPDescs[ID_AudioBufferSize] = "Audio buffer size. If the default value of zero is used, the size of each buffer will be the maximum" +
 				" of 0.5 seconds of audio or 10K bytes.";
-			PROPNames[44] = "AVStreamMaster";
-			PROPDescs[44] = "Indicates whether the audio stream controls the clock when writing an AVI file. If this member is set to 0," +
+			PROPNames[ID_AVStreamMaster] = "AVStreamMaster";
+			PROPDescs[ID_AVStreamMaster] = "Indicates whether the audio stream controls the clock when writing an AVI file. If this member is set to 0," +
 				" the audio stream is considered the master stream and the video stream duration is forced to match the audio duration." +
 				" If this member is set to 1, the durations of audio and video streams can differ.";
-			PROPNames[45] = "Capturing";
-			PROPDescs[45] = "Indicates whether the video capturing is in progress.";
-			PROPNames[46] = "Dock";
-			PROPDescs[46] = "Specifies the position and manner in which a control is docked.";
+			PROPNames[ID_Capturing] = "Capturing";
+			PROPDescs[ID_Capturing] = "Indicates whether the video capturing is in progress.";
+			PROPNames[ID_Dock] = "Dock";
+			PROPDescs[ID_Dock] = "Specifies the position and manner in which a control is docked.";
 		}
 
 		private void initPropertyTypes()
