@@ -558,9 +558,7 @@ namespace TelriRio
 						// a Point or Size, so a bad value is ignored without a report.
 						try
 						{
-							Point	pt = (Point)objAction.methodParams[0].getCoreValue();
-
-							Location = pt;
+							Location = (Point)objAction.methodParams[0].getCoreValue();
 							Refresh();
 						}
 						catch {}
@@ -570,9 +568,7 @@ namespace TelriRio
 					{
 						try
 						{
-							Size	sz = (Size)objAction.methodParams[0].getCoreValue();
-
-							Size = sz;
+							Size = (Size)objAction.methodParams[0].getCoreValue();
 						}
 						catch {}
 						break;
@@ -676,8 +672,7 @@ namespace TelriRio
 						StopCapture();
 						break;
 					case IDM_SelectDC:
-						Form	frm = base.FindForm();
-						SelectDevice(frm);
+						SelectDevice(FindForm());
 						break;
 					case IDM_AVISource:
 						SelectVideoSource();
@@ -1276,10 +1271,7 @@ namespace TelriRio
 						case ID_Border:
 							if (prop == null)
 								break;
-						{
-							BorderStyle	border = clsPropBorderStyle.ToBorderStyle(prop);
-							BorderStyle = border;
-						}
+							BorderStyle = clsPropBorderStyle.ToBorderStyle(prop);
 							break;
 						case ID_SizeMode:
 							if (prop == null)
@@ -1291,10 +1283,7 @@ namespace TelriRio
 							if (clsPropSizeMode.IsExtendedMode(extMode))
 								SizeMode = PictureBoxSizeMode.Normal;
 							else
-							{
-								PictureBoxSizeMode	mode = clsPropSizeMode.ToPictureBoxSizeMode(extMode);
-								SizeMode = mode;
-							}
+								SizeMode = clsPropSizeMode.ToPictureBoxSizeMode(extMode);
 							Invalidate();
 							break;
 						}

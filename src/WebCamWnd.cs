@@ -363,11 +363,7 @@ namespace TelriRio
 			// Only the native child window is resized; before a window exists there is nothing to
 			// follow the control.
 			if (hHwnd != IntPtr.Zero)
-			{
-				int height = this.Height;
-				int width = this.Width;
-				SetWindowPos(hHwnd, HWND_BOTTOM, 0, 0, width, height, SWP_NOMOVE | SWP_NOZORDER);
-			}
+				SetWindowPos(hHwnd, HWND_BOTTOM, 0, 0, this.Width, this.Height, SWP_NOMOVE | SWP_NOZORDER);
 			base.OnResize(e);
 		}
 
@@ -697,8 +693,7 @@ namespace TelriRio
 				// Status becomes Ending here and Ended only when the status callback reports the
 				// end.
 				cpsStatus = enumCaptureStatus.Ending;
-				bool ret = ( SendMessage(hHwnd, WM_CAP_STOP, 0, 0) != 0 );
-				return ret;
+				return ( SendMessage(hHwnd, WM_CAP_STOP, 0, 0) != 0 );
 			}
 			return false;
 		}
@@ -743,9 +738,6 @@ namespace TelriRio
 			// Calling this while a window is already open does nothing; close first to reconnect.
 			if (hHwnd == IntPtr.Zero) 
 			{
-				int height = this.Height;
-				int width = this.Width;
-
 				// A new window starts with no capture in progress, so any status left from an
 				// earlier window is cleared.
 				cpsStatus = enumCaptureStatus.None;
@@ -787,7 +779,7 @@ namespace TelriRio
 					// enable preview
 					SendMessage(hHwnd, WM_CAP_SET_PREVIEW, -1, 0);
 					// set window size
-					SetWindowPos(hHwnd, HWND_BOTTOM, 0, 0, width, height, SWP_NOMOVE | SWP_NOZORDER);
+					SetWindowPos(hHwnd, HWND_BOTTOM, 0, 0, this.Width, this.Height, SWP_NOMOVE | SWP_NOZORDER);
 
 					// set capturing file first
 					if (sVideoFile.Length>0)
@@ -869,8 +861,6 @@ namespace TelriRio
 		{
 			// Stays null when no driver is found, so callers get null rather than an empty array.
 			string[] ret = null;
-			string sIndex = new String(' ', 100 );
-			string sVer = new String(' ', 100 );
 				
 			System.Text.StringBuilder sbName;
 			System.Text.StringBuilder sbVer;
@@ -885,9 +875,6 @@ namespace TelriRio
 				result = capGetDriverDescriptionA( iIndex, sbName, 100, sbVer, 100 );
 				if (! result )
 					break;
-
-				sIndex = sbName.ToString();
-				sVer = sbVer.ToString();
 
 				// memory copy
 				Int32 nSiz;
@@ -909,7 +896,7 @@ namespace TelriRio
 
 				// Entry i describes driver index i, so a list position can be used directly as
 				// DeviceIndex.
-				ret[nSiz] = sIndex.Trim() + " " + sVer;
+				ret[nSiz] = sbName.ToString().Trim() + " " + sbVer.ToString();
 
 				iIndex ++;
 			} while ( result );
