@@ -9,7 +9,7 @@ using Xunit;
 namespace WebCamTests
 {
 	/// <summary>
-	/// The jobs that go through webcamutil to the stand-in camera.
+	/// What goes through webcamutil to the stand-in camera.
 	/// </summary>
 	public class CameraTests : HostTest
 	{

@@ -11,7 +11,7 @@ using Xunit;
 namespace WebCamTests
 {
 	/// <summary>
-	/// The jobs that need no camera: describing, layout, menu, saving, methods, printing, modes.
+	/// What needs no camera: describing, layout, menu, saving, methods, printing, modes.
 	/// </summary>
 	public class PerformerTests : HostTest
 	{
